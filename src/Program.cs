@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Forms;
+
+namespace TELDAZO
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            // Both settings must be made before the first window is created, hence before
+            // Application.Run.
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new Form1());
+        }
+    }
+}
