@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.IO;
 using System.Media;
 using System.Text;
@@ -20,9 +21,9 @@ namespace TELDAZO
         public readonly string[] loader_mpc_1m = new string[13]{"30I329", "29A00008FC000003", "2A00000D", "28003C10C3E70342", "2801300115A40029", "420C3C10C3E70341", "4000300000000000BC", "283110000000B02E", "2A003C50", "283110000000B028", "29A02009CFF42800", "2A000000", "3801300115C00001"};
 
         private bool running = false;
-        private byte[] OutBuffer = new byte[128];
+        private byte[] OutBuffer = new byte[484];
         private byte[] rdBuffer = new byte[128];
-        private byte[] usb_bfifo;
+        private byte[] usb_bfifo = new byte[BUFFER_BFIFO_LEN];
         private bool theread_exit = false;
         private string mpc_prog_dir = "";
         private byte[] mpc_buffer = new byte[BUFFER_BFIFO_LEN];
@@ -106,6 +107,14 @@ namespace TELDAZO
                 }
 
                 lb_text(" Licença ok", 2);
+                mpc_app();
+        }
+        /// <summary>
+        /// What the worker does once the licence is checked: loads the helper if needed, then serves
+        /// the flags set by the UI until theread_exit is cleared.
+        /// </summary>
+        private void mpc_app()
+        {
 
                 // A stop request during the licence check ends the thread before the helper is
                 // loaded.
@@ -408,13 +417,13 @@ namespace TELDAZO
                         switch (select_index)
                         {
                             case 1:
-                                opd_openw95.FileName = ".\\Lidos\\10GF_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod".ToString();
+                                opd_openw95.FileName = "./Lidos/10GF_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod".ToString();
                                 break;
                             case 2:
-                                opd_openw95.FileName = ".\\Lidos\\10GM_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod".ToString();
+                                opd_openw95.FileName = "./Lidos/10GM_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod".ToString();
                                 break;
                             case 3:
-                                opd_openw95.FileName = ".\\Lidos\\10GF_TUN_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod".ToString();
+                                opd_openw95.FileName = "./Lidos/10GF_TUN_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod".ToString();
                                 break;
                         }
 
@@ -424,7 +433,7 @@ namespace TELDAZO
                         // still saves the data, but under a name starting with "Erro_length_".
                         if (pbbfifo != (max_read + 0x01))
                         {
-                            lk = File.Create(".\\Lidos\\Erro_length_" + Path.GetFileName(opd_openw95.FileName));
+                            lk = File.Create("./Lidos/Erro_length_" + Path.GetFileName(opd_openw95.FileName));
                             lb_text(" Erro: tamanho do arquivo, file length", 3);
                             lb_text(" Solução: Internet Off, Cabo USB 2.0, Ruidos", 3);
                             lb_text("", 3);
@@ -1247,6 +1256,65 @@ namespace TELDAZO
             lb_text("", 3);
             lb_text("Programado com Sucesso", 3);
             lb_text("Programado com Sucesso", 1);
+        }
+        /// <summary>
+        /// Reads id_license, the programmer id in hex, from the licence file LICENCA.COD beside the
+        /// program. False where there is none.
+        /// </summary>
+        private bool get_id_lic()
+        {
+            if (File.Exists("LICENCA.COD") == false)
+                return false;
+            return uint.TryParse(File.ReadAllText("LICENCA.COD").Trim(), NumberStyles.HexNumber, null, out id_license);
+        }
+        /// <summary>
+        /// The prepaid licence PREPAGO.COD holds, in hex, the id of the one programmer it is for;
+        /// true only where that is id_compare.
+        /// </summary>
+        private bool get_lic_pre()
+        {
+            uint id;
+            if (File.Exists("PREPAGO.COD") == false)
+                return false;
+            if (!uint.TryParse(File.ReadAllText("PREPAGO.COD").Trim(), NumberStyles.HexNumber, null, out id))
+                return false;
+            return id == id_compare;
+        }
+        /// <summary>
+        /// Starts the programmer's helper application and waits up to two seconds for its answer;
+        /// app_status keeps whether it answered.
+        /// </summary>
+        private bool loader_app()
+        {
+            int count = 0;
+            ret_ok = false;
+            escape = false;
+            if (!_Write_str_WinUSB(iHandle, "AMZ", '0', 1))
+                return false;
+            while (!ret_ok && !escape && ++count < 1000)
+                Thread.Sleep(2);
+            app_status = ret_ok;
+            return app_status;
+        }
+        /// <summary>
+        /// Bus test: asks the programmer for the state of its lines to the ECU, one byte a line
+        /// from usb_bfifo[1] on after their count in usb_bfifo[0], and shows each.
+        /// </summary>
+        private void test_bus()
+        {
+            ret_simple = false;
+            escape = false;
+            lb_text(" Teste de pinos...", 2);
+            lb_text("", 3);
+            if (!_Write_str_WinUSB(iHandle, "TMZ", '0', 1))
+            {
+                lb_text("USB = Erro", 3);
+                return;
+            }
+            while (!ret_simple && !escape)
+                Thread.Sleep(1);
+            for (int i = 1; i <= usb_bfifo[0]; i++)
+                lb_text(" Linha " + i.ToString("d2") + (usb_bfifo[i] != 0 ? " = ok" : " = falha"), 3);
         }
     }
 }

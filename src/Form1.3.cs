@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.IO;
+using System.Text;
 using System.Windows.Forms;
 using System.Threading;
 using System.Drawing.Imaging;
@@ -12,14 +13,6 @@ namespace TELDAZO
     public partial class Form1 : Form
     {
         public delegate void updatelabel();
-        byte[] OutBuffer = new byte[130];
-        byte[] usb_bfifo = new byte[32];
-        /// <summary>
-        /// Data image streamed by mpc_prog_novo. Each call reads 0x2000 bytes starting at
-        /// mpc_addr_buffer, so that index must be at most 0x2000 or the read runs past these 0x4000
-        /// bytes.
-        /// </summary>
-        byte[] mpc_buffer = new byte[0x4000];
         /// <summary>
         /// Programs one 0x2000-byte region: script section, 'V' command, 17 full blocks plus a
         /// short block, a closing command, then the write address, then polling until the ECU
@@ -209,15 +202,15 @@ namespace TELDAZO
             return true;
         }
         /// <summary>
-        /// Sends the first 15 bytes of OutBuffer and waits for ret_ok with no timeout. escape is
-        /// cleared first, so only an ESC during the wait cancels.
+        /// Sends the whole OutBuffer, header and data words, and waits for ret_ok with no timeout.
+        /// escape is cleared first, so only an ESC during the wait cancels.
         /// </summary>
         private bool mpc_out_hex()
         {
             int count;
             ret_ok = false;
             escape = false;
-            if (!_Write_PicWinUSB(iHandle, OutBuffer, 15))
+            if (!_Write_PicWinUSB(iHandle, OutBuffer, OutBuffer.Length))
             {
                 lb_text("USB MPC out.... = Erro", 3);
                 return false;
@@ -911,6 +904,139 @@ namespace TELDAZO
             shift &= 0x000000FF;
             shift <<= 24;
             return shift1 | shift;
+        }
+        /// <summary>
+        /// Opens serialPort1, the programmer's port, and sets conectado. Until the port opens the
+        /// programmer counts as not connected, and opening is tried again each second while the
+        /// window lasts.
+        /// </summary>
+        private void usb_conecta()
+        {
+            while (!serialPort1.IsOpen && !IsDisposed)
+            {
+                try
+                {
+                    serialPort1.Open();
+                }
+                catch (Exception)
+                {
+                    Thread.Sleep(1000);
+                }
+            }
+            conectado = serialPort1.IsOpen;
+        }
+        /// <summary>
+        /// Sends one command: its kind ('B' OutBuffer bytes, 'T' text), its length in two bytes,
+        /// low first, then the command, so the programmer can tell one command from the next.
+        /// </summary>
+        private bool usb_send(char kind, byte[] data, int len)
+        {
+            byte[] frame = new byte[len + 3];
+            frame[0] = Convert.ToByte(kind);
+            frame[1] = (byte)len;
+            frame[2] = (byte)(len >> 8);
+            Array.Copy(data, 0, frame, 3, len);
+            try
+            {
+                serialPort1.Write(frame, 0, frame.Length);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+        private bool _Write_PicWinUSB(IntPtr handle, byte[] buffer, int len)
+        {
+            return usb_send('B', buffer, len);
+        }
+        private bool _Write_str_WinUSB(IntPtr handle, string command, char mode, int count)
+        {
+            return usb_send('T', Encoding.ASCII.GetBytes(command), command.Length);
+        }
+        /// <summary>
+        /// Receive thread. Each answer is a kind byte, a two-byte length (low first) and its data:
+        /// 'K' acknowledges a command (ret_ok); 'D' answers a '2' data request and is stored at
+        /// usb_bfifo[pbbfifo] onward; 'S' is a status or id answer, stored from usb_bfifo[0].
+        /// </summary>
+        private void ThreadTask_serialrx()
+        {
+            byte[] head = new byte[3];
+            int len;
+            while (!IsDisposed)
+            {
+                if (!serialPort1.IsOpen)
+                {
+                    Thread.Sleep(10);
+                    continue;
+                }
+                try
+                {
+                    usb_read(head, 0, 3);
+                    len = head[1] | (head[2] << 8);
+                    if (head[0] == 'K')
+                        ret_ok = true;
+                    else if (head[0] == 'D')
+                    {
+                        usb_read(usb_bfifo, pbbfifo, len);
+                        pbbfifo += len;
+                        count_freme++;
+                        ret_simple = true;
+                    }
+                    else if (head[0] == 'S')
+                    {
+                        usb_read(usb_bfifo, 0, len);
+                        ret_simple = true;
+                    }
+                }
+                catch (Exception)
+                {
+                    Thread.Sleep(10);
+                }
+            }
+        }
+        private void usb_read(byte[] buffer, int offset, int len)
+        {
+            while (len > 0)
+            {
+                int n = serialPort1.Read(buffer, offset, len);
+                offset += n;
+                len -= n;
+            }
+        }
+        /// <summary>
+        /// Next frame for mpc_boot: the link lines of str_out after "START_LD", then "Z" at its
+        /// "FIM".
+        /// </summary>
+        private string read_frame()
+        {
+            if (pfra == 0)
+                pfra = Array.IndexOf(str_out, "START_LD") + 1;
+            if (str_out[pfra] == "FIM")
+                return "Z";
+            return str_out[pfra++];
+        }
+        /// <summary>
+        /// Asks the programmer for its two ids; the answer holds them in bytes 0-3 and 4-7, high
+        /// byte first. Shows both, keeps the second in _idn and returns the first.
+        /// </summary>
+        private uint get_id_due()
+        {
+            uint id;
+            ret_simple = false;
+            escape = false;
+            if (!_Write_str_WinUSB(iHandle, "IDMZ", '0', 1))
+            {
+                lb_text("USB = Erro", 3);
+                return 0;
+            }
+            while (!ret_simple && !escape)
+                Thread.Sleep(1);
+            id = (uint)(usb_bfifo[0] << 24 | usb_bfifo[1] << 16 | usb_bfifo[2] << 8 | usb_bfifo[3]);
+            _idn = (uint)(usb_bfifo[4] << 24 | usb_bfifo[5] << 16 | usb_bfifo[6] << 8 | usb_bfifo[7]);
+            lb_text(id.ToString("X8"), 91);
+            lb_text(_idn.ToString("X8"), 92);
+            return id;
         }
     }
 }

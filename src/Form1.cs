@@ -14,11 +14,67 @@ namespace TELDAZO
  public partial class Form1 : Form
  {
 
-  private bool Terminar;
   private string LD_MPC;
   private int swmsg;
-  private bool theread_exit;
-  private string mpc_prog_dir;
+
+  // lb_text codes for the history box: add a line, clear it.
+  private const int RTBH_ADDLIN = 43;
+  private const int RTBHT_CLEAR = 42;
+  // Receive buffer and program image: a whole 2 MB flash.
+  private const int BUFFER_BFIFO_LEN = 0x200000;
+  // Processor id that the 10G-F and 10G-M ECUs answer in bytes 4-5.
+  private const uint ID_SPC10GM = 0x564A;
+  private string lbmsg;
+  private string[] str_lan;
+  private string[] str_out;
+  private Assembly _assembly;
+  private StreamReader _textStreamReader;
+  private bool escape;
+  private bool gkey;
+  private bool ret_ok;
+  private bool ret_simple;
+  private bool conectado;
+  private bool show_dsp;
+  private bool aberto;
+  private bool read_while;
+  private bool ler16k;
+  private bool mpc_teste;
+  private bool _eraall;
+  private bool read_idmpc;
+  private bool dadosecu;
+  private bool teste_pin;
+  private bool timer_prepago;
+  private bool Pin_Changed;
+  private bool pin_cdc;
+  private bool app_status;
+  private int mpc_size;
+  private uint select_index;
+  private uint ltz7gf_9gv;
+  private int max_read;
+  private uint max_prog;
+  private uint base_memory;
+  private uint mpc_addr_read;
+  private uint mpc_addr_write;
+  private uint mpc_addr_buffer;
+  private int pbbfifo;
+  private int count_freme;
+  private int hex_addr;
+  private int str_addr;
+  private int addr_sdrv;
+  private int pfra;
+  private int bar;
+  private int bar_rw;
+  private int bar_max;
+  private int vbar;
+  private int pgt;
+  private int reprog;
+  private int rcode;
+  private uint val;
+  private uint t_pre;
+  private uint id_license;
+  private uint id_compare;
+  private uint _idn;
+  private IntPtr iHandle = IntPtr.Zero;
 
   private void Form1_Load(object sender, EventArgs e)
   {
@@ -48,7 +104,7 @@ namespace TELDAZO
     Directory.CreateDirectory("Lidos");
     Thread.Sleep(10);
    }
-   if (!File.Exists("Lan\\lan_cfg.txt"))
+   if (!File.Exists("Lan/lan_cfg.txt"))
    {
     this.Text = " text not fond";
    }
@@ -57,8 +113,8 @@ namespace TELDAZO
     // Paths here are relative to the current working directory, not the executable's folder. The
     // first line of lan_cfg.txt names the language file to load from the same folder; comboBox2
     // writes that line.
-    this.str_lan = File.ReadAllLines(".\\lan\\lan_cfg.txt", Encoding.UTF8);
-    this.str_lan = File.ReadAllLines(".\\lan\\" + this.str_lan[0] + ".txt", Encoding.UTF8);
+    this.str_lan = File.ReadAllLines("./Lan/lan_cfg.txt", Encoding.UTF8);
+    this.str_lan = File.ReadAllLines("./Lan/" + this.str_lan[0] + ".txt", Encoding.UTF8);
     this.update_lan();
    }
    if (File.Exists("ico.ico"))
@@ -440,7 +496,7 @@ namespace TELDAZO
      }
      else
      {
-      this.lb_text(text, 3);
+      this.lb_text(text + array[i], 3);
       text = "";
       num = 0;
      }
@@ -496,40 +552,40 @@ namespace TELDAZO
    switch (this.comboBox2.SelectedIndex)
    {
    case 0:
-    if (!File.Exists("Lan\\lan_cfg.txt"))
+    if (!File.Exists("Lan/lan_cfg.txt"))
     {
      this.Text = "File: 0001.txt, não encontrado";
      return;
     }
-    this.str_lan = File.ReadAllLines(".\\lan\\001.txt", Encoding.UTF8);
+    this.str_lan = File.ReadAllLines("./Lan/001.txt", Encoding.UTF8);
     this.lb_text(this.str_lan[1], 62);
     array[0] = "001";
     // Persisting the code makes Form1_Load pick the same language at the next start.
-    File.WriteAllLines(".\\Lan\\lan_cfg.txt", array);
+    File.WriteAllLines("./Lan/lan_cfg.txt", array);
     this.update_lan();
     return;
    case 1:
-    if (!File.Exists("Lan\\lan_cfg.txt"))
+    if (!File.Exists("Lan/lan_cfg.txt"))
     {
      this.Text = "File: 0002.txt, não encontrado";
      return;
     }
-    this.str_lan = File.ReadAllLines(".\\lan\\002.txt", Encoding.UTF8);
+    this.str_lan = File.ReadAllLines("./Lan/002.txt", Encoding.UTF8);
     this.lb_text(this.str_lan[1], 62);
     array[0] = "002";
-    File.WriteAllLines(".\\Lan\\lan_cfg.txt", array);
+    File.WriteAllLines("./Lan/lan_cfg.txt", array);
     this.update_lan();
     return;
    case 2:
-    if (!File.Exists("Lan\\lan_cfg.txt"))
+    if (!File.Exists("Lan/lan_cfg.txt"))
     {
      this.Text = "File: 0003.txt, não encontrado";
      return;
     }
-    this.str_lan = File.ReadAllLines(".\\lan\\003.txt", Encoding.UTF8);
+    this.str_lan = File.ReadAllLines("./Lan/003.txt", Encoding.UTF8);
     this.lb_text(this.str_lan[1], 62);
     array[0] = "003";
-    File.WriteAllLines(".\\Lan\\lan_cfg.txt", array);
+    File.WriteAllLines("./Lan/lan_cfg.txt", array);
     this.update_lan();
     return;
    default:
@@ -566,7 +622,7 @@ namespace TELDAZO
    this.lb_text("Update agora, aguarde...", 110);
    Process process = new Process();
    process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-   process.StartInfo.FileName = ".\\atpdueup\\atpdueup";
+   process.StartInfo.FileName = "./atpdueup/atpdueup";
    process.StartInfo.WorkingDirectory = ".//atpdueup";
    // The updater is always pointed at COM31, whatever port serialPort1 uses.
    process.StartInfo.Arguments = " --port=COM31 -U true -e -w -v -b dueupdate.dll -s -R";
