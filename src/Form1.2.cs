@@ -861,7 +861,7 @@ namespace TELDAZO
             escape = false;
             ret_simple = false;
 
-            // Sends the whole 128-byte OutBuffer prepared by the caller and waits for ret_simple
+            // Sends the first 128 bytes of the OutBuffer prepared by the caller and waits for ret_simple
             // without a time limit, ending only on escape.
             if (_Write_PicWinUSB(iHandle, OutBuffer, 128) == false)
             {
