@@ -1258,27 +1258,31 @@ namespace TELDAZO
             lb_text("Programado com Sucesso", 1);
         }
         /// <summary>
-        /// Reads id_license, the programmer id in hex, from the licence file LICENCA.COD beside the
-        /// program. False where there is none.
+        /// Reads the programmer id, in hex, that a licence file beside the program holds. False
+        /// where there is no such file or no id in it.
+        /// </summary>
+        private bool read_lic(string file, out uint id)
+        {
+            id = 0;
+            if (File.Exists(file) == false)
+                return false;
+            return uint.TryParse(File.ReadAllText(file).Trim(), NumberStyles.HexNumber, null, out id);
+        }
+        /// <summary>
+        /// Reads id_license from the licence file LICENCA.COD. False where there is none.
         /// </summary>
         private bool get_id_lic()
         {
-            if (File.Exists("LICENCA.COD") == false)
-                return false;
-            return uint.TryParse(File.ReadAllText("LICENCA.COD").Trim(), NumberStyles.HexNumber, null, out id_license);
+            return read_lic("LICENCA.COD", out id_license);
         }
         /// <summary>
-        /// The prepaid licence PREPAGO.COD holds, in hex, the id of the one programmer it is for;
-        /// true only where that is id_compare.
+        /// The prepaid licence PREPAGO.COD is for one programmer; true only where that is
+        /// id_compare.
         /// </summary>
         private bool get_lic_pre()
         {
             uint id;
-            if (File.Exists("PREPAGO.COD") == false)
-                return false;
-            if (!uint.TryParse(File.ReadAllText("PREPAGO.COD").Trim(), NumberStyles.HexNumber, null, out id))
-                return false;
-            return id == id_compare;
+            return read_lic("PREPAGO.COD", out id) && id == id_compare;
         }
         /// <summary>
         /// Starts the programmer's helper application and waits up to two seconds for its answer;

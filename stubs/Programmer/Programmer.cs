@@ -69,7 +69,7 @@ namespace TELDAZO.Stubs
                 string line;
                 while ((line = Console.ReadLine()) != null)
                 {
-                    p.Save();
+                    if (line.Trim() == "save" || line.Trim() == "quit") p.Save();
                     if (line.Trim() == "quit") Environment.Exit(0);
                 }
             });
