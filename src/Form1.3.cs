@@ -972,6 +972,13 @@ namespace TELDAZO
                 }
                 try
                 {
+                    // Reads only once an answer has begun to arrive, so that the thread never
+                    // waits inside serialPort1.Read and leaves when the window closes.
+                    if (serialPort1.BytesToRead == 0)
+                    {
+                        Thread.Sleep(1);
+                        continue;
+                    }
                     usb_read(head, 0, 3);
                     len = head[1] | (head[2] << 8);
                     if (head[0] == 'K')
