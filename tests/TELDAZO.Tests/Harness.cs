@@ -14,6 +14,7 @@ namespace TELDAZO.Tests
     /// <summary>
     /// Runs Form1 in a fresh folder holding the program's data files, as its run folder; with a
     /// programmer, the stand-in serves the other end of a pty pair whose link COM31 lies there.
+    /// Without a window it only lays out the folder, for the program run as a process there.
     /// </summary>
     public sealed class Harness : IDisposable
     {
@@ -24,7 +25,7 @@ namespace TELDAZO.Tests
         private Process socat;
         private FileStream input, output;
 
-        public Harness(bool programmer = false, string language = "001", byte[] image = null)
+        public Harness(bool programmer = false, string language = "001", byte[] image = null, bool window = true)
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             Dir = Path.Combine(Path.GetTempPath(), "teldazo-" + Guid.NewGuid().ToString("N"));
@@ -42,6 +43,8 @@ namespace TELDAZO.Tests
                 output = new FileStream("COM31.dev", FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
                 new Thread(() => Programmer.Serve(input, output)) { IsBackground = true }.Start();
             }
+            if (!window)
+                return;
             Form = new Form1();
             Form.Show();
         }
@@ -107,11 +110,14 @@ namespace TELDAZO.Tests
 
         public void Dispose()
         {
-            // Lets the workers see the flag and leave their loops before the window goes.
-            Set("theread_exit", false);
-            Pump(100);
-            Form.Close();
-            Form.Dispose();
+            if (Form != null)
+            {
+                // Lets the workers see the flag and leave their loops before the window goes.
+                Set("theread_exit", false);
+                Pump(100);
+                Form.Close();
+                Form.Dispose();
+            }
             if (socat != null)
             {
                 socat.Kill();
