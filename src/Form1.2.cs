@@ -708,7 +708,7 @@ namespace TELDAZO
                 }
                 Thread.Sleep(2);
             }
-            if (escape == false) return false;
+            if (escape) return false;
             return true;
         }
 
@@ -773,7 +773,7 @@ namespace TELDAZO
                 }
                 Thread.Sleep(2);
             }
-            if (escape == false) return false;
+            if (escape) return false;
             return true;
         }
 
@@ -849,7 +849,7 @@ namespace TELDAZO
                 }
                 Thread.Sleep(2);
             }
-            if (escape == false) return false;
+            if (escape) return false;
             return true;
         }
         /////////////////////////////////////////////////////////////// READ STATUS APAGA CHIP
@@ -924,12 +924,11 @@ namespace TELDAZO
             }
             lb_text(mpc_prog_dir, 6);
 
-            // The whole file is read into mpc_buffer from offset zero, so its length must not
-            // exceed BUFFER_BFIFO_LEN.
+            // The file is read into mpc_buffer from offset zero, as far as BUFFER_BFIFO_LEN.
             FileStream oi = new FileStream(mpc_prog_dir, FileMode.Open, FileAccess.Read);
             int j = (int)oi.Length;
             Array.Clear(mpc_buffer, 0, BUFFER_BFIFO_LEN);
-            oi.Read(mpc_buffer, erroat, j);
+            oi.Read(mpc_buffer, erroat, Math.Min(j, BUFFER_BFIFO_LEN));
             oi.Close();
 
             if (j == 0)
@@ -993,7 +992,7 @@ namespace TELDAZO
                             // COMPARA GRAVAÇÂO
                             for (int i = 0; i < 32; i++)
                             {
-                                if (usb_bfifo[i] != mpc_buffer[tmpaddr++])
+                                if (usb_bfifo[i] != mpc_buffer[tmpaddr++ - base_memory])
                                 {
                                     wise++; // falha comparação
                                 }
@@ -1143,7 +1142,7 @@ namespace TELDAZO
             FileStream oi = new FileStream(mpc_prog_dir, FileMode.Open, FileAccess.Read);
             int j = (int)oi.Length;
             Array.Clear(mpc_buffer, 0, BUFFER_BFIFO_LEN);
-            oi.Read(mpc_buffer, (int)tmpaddr, j);
+            oi.Read(mpc_buffer, (int)tmpaddr, Math.Min(j, BUFFER_BFIFO_LEN));
             oi.Close();
 
             if (j == 0)
@@ -1199,7 +1198,7 @@ namespace TELDAZO
                             // COMPARA GRAVAÇÂO
                             for (int i = 0; i < 32; i++)
                             {
-                                if (usb_bfifo[i] != mpc_buffer[tmpaddr++])
+                                if (usb_bfifo[i] != mpc_buffer[tmpaddr++ - base_memory])
                                     wise++; // falha comparação
                             }
 

@@ -213,7 +213,8 @@ namespace TELDAZO.Stubs
         {
             lock (flashLock)
                 for (int i = 0; i < collected.Count; i++)
-                    Flash[offset + i] = collected[i];
+                    // Programming only clears bits, as in flash; an erase sets them again.
+                    Flash[offset + i] &= collected[i];
             done = true;
         }
 

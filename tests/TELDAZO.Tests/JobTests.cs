@@ -95,6 +95,15 @@ namespace TELDAZO.Tests
                 h.Until(() => h.Text("lb_msg") == "Programado com Sucesso", 180);
                 Assert.Equal(file, h.Programmer.Flash.Skip(0x1C0000));
                 Assert.All(h.Programmer.Flash.Take(0x1C0000), b => Assert.Equal(0xFF, b));
+
+                // Over a block not erased the read-back differs: the first block fails. A file
+                // longer than the 2 MB buffer is read as far as it fits.
+                File.WriteAllBytes("tuning.cod", Image(6).Concat(new byte[1]).ToArray());
+                h.Pump(200);
+                h.Get<Label>("lb_msg").Text = "";
+                h.Call("button3_Click", null, EventArgs.Empty);
+                h.Until(() => h.Text("lb_msg").StartsWith("Erro") || h.Text("lb_msg").StartsWith("Programado"), 180);
+                Assert.Equal("Erro durante a programação", h.Text("lb_msg"));
             }
         }
 
