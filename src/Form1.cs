@@ -552,7 +552,7 @@ namespace TELDAZO
    switch (this.comboBox2.SelectedIndex)
    {
    case 0:
-    if (!File.Exists("Lan/lan_cfg.txt"))
+    if (!File.Exists("Lan/001.txt"))
     {
      this.Text = "File: 0001.txt, não encontrado";
      return;
@@ -565,7 +565,7 @@ namespace TELDAZO
     this.update_lan();
     return;
    case 1:
-    if (!File.Exists("Lan/lan_cfg.txt"))
+    if (!File.Exists("Lan/002.txt"))
     {
      this.Text = "File: 0002.txt, não encontrado";
      return;
@@ -577,7 +577,7 @@ namespace TELDAZO
     this.update_lan();
     return;
    case 2:
-    if (!File.Exists("Lan/lan_cfg.txt"))
+    if (!File.Exists("Lan/003.txt"))
     {
      this.Text = "File: 0003.txt, não encontrado";
      return;

@@ -35,6 +35,11 @@ namespace TELDAZO.Tests
                     next.Show();
                     Assert.Equal("BORRAR", next.Controls["button4"].Text);
                 }
+
+                File.Delete("Lan/001.txt");
+                h.Get<ComboBox>("comboBox2").SelectedIndex = 0;
+                Assert.Equal("File: 0001.txt, não encontrado", h.Form.Text);
+                Assert.Equal("LEER", h.Text("button1"));
             }
         }
 
