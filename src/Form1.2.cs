@@ -311,7 +311,7 @@ namespace TELDAZO
                             else
                                 Thread.Sleep(1000);
                             n++;
-                            if (n == 10)
+                            if (n == 10 && m7ok == false)
                                 escape = true;
                         }
                         if (escape)
@@ -654,13 +654,13 @@ namespace TELDAZO
             {
                 OutBuffer[0] = Convert.ToByte('2');
                 OutBuffer[1] = Convert.ToByte(120);
+                ret_simple = false;
                 if (_Write_PicWinUSB(iHandle, OutBuffer, 15) == false)
                 {
                     lb_text("USB = Erro", 3);
                     break;
                 }
                 erro = 0;
-                ret_simple = false;
                 Thread.Sleep(1);
                 while ((ret_simple == false) && (escape == false))
                 {
@@ -677,13 +677,13 @@ namespace TELDAZO
             
             OutBuffer[0] = Convert.ToByte('2');
             OutBuffer[1] = Convert.ToByte(16);
+            ret_simple = false;
             if (_Write_PicWinUSB(iHandle, OutBuffer, 15) == false)
             {
                 lb_text("USB = Erro", 3);
                 return false;
             }
             erro = 0;
-            ret_simple = false;
             while ((ret_simple == false) && (escape == false))
             {
                 if (++erro > 1000)
@@ -739,13 +739,13 @@ namespace TELDAZO
             {
                 OutBuffer[0] = Convert.ToByte('2');
                 OutBuffer[1] = Convert.ToByte(64);
+                ret_simple = false;
                 if (_Write_PicWinUSB(iHandle, OutBuffer, 15) == false)
                 {
                     lb_text("USB = Erro", 3);
                     break;
                 }
                 erro = 0;
-                ret_simple = false;
                 Thread.Sleep(1);
                 while ((ret_simple == false) && (escape == false))
                 {
@@ -798,13 +798,13 @@ namespace TELDAZO
             {
                 OutBuffer[0] = Convert.ToByte('2');
                 OutBuffer[1] = Convert.ToByte(15);
+                ret_simple = false;
                 if (_Write_PicWinUSB(iHandle, OutBuffer, 15) == false)
                 {
                     lb_text("USB = Erro", 3);
                     break;
                 }
                 erro = 0;
-                ret_simple = false;
                 Thread.Sleep(1);
                 while ((ret_simple == false) && (escape == false))
                 {
@@ -820,13 +820,13 @@ namespace TELDAZO
             }
             OutBuffer[0] = Convert.ToByte('2');
             OutBuffer[1] = Convert.ToByte(2);
+            ret_simple = false;
             if (_Write_PicWinUSB(iHandle, OutBuffer, 15) == false)
             {
                 lb_text("USB = Erro", 3);
                 return false;
             }
             erro = 0;
-            ret_simple = false;
             while ((ret_simple == false) && (escape == false))
             {
                 if (++erro > 1000)
@@ -945,13 +945,13 @@ namespace TELDAZO
 
             // The closing command is sent once before programming, and the run waits for its
             // ret_ok unless cancelled.
+            ret_ok = false;
+            escape = false;
             if (_Write_str_WinUSB(iHandle, "R02A2MW00000000MZ", '0', 1) == false)
             {
                 lb_text("USB = Erro", 3);
                 return;
             }
-            ret_ok = false;
-            escape = false;
             while ((ret_ok == false) && (escape == false))
             {
                 Thread.Sleep(1);
@@ -1160,13 +1160,13 @@ namespace TELDAZO
             lb_text("Programando  Aguarde... ", 3);
 
             rcode = 0;
+            ret_ok = false;
+            escape = false;
             if (_Write_str_WinUSB(iHandle, "R02A2MW00000000MZ", '0', 1) == false)
             {
                 lb_text("USB = Erro", 3);
                 return;
             }
-            ret_ok = false;
-            escape = false;
             while ((ret_ok == false) && (escape == false))
             {
                 Thread.Sleep(1);
@@ -1198,7 +1198,7 @@ namespace TELDAZO
                             // COMPARA GRAVAÇÂO
                             for (int i = 0; i < 32; i++)
                             {
-                                if (usb_bfifo[i] != mpc_buffer[tmpaddr++ - base_memory])
+                                if (usb_bfifo[i] != mpc_buffer[tmpaddr++])
                                     wise++; // falha comparação
                             }
 

@@ -124,15 +124,17 @@ namespace TELDAZO
   }
 
   /// <summary>
-  /// Passes work to the UI thread through the shared swmsg and lbmsg fields. Invoke waits until
-  /// Updatelabel has run, so one caller's values are read before the next call from that caller can
-  /// overwrite them.
+  /// Passes work to the UI thread through the swmsg and lbmsg fields. They are set on the UI
+  /// thread, just before Updatelabel runs there, so callers on other threads cannot overwrite them.
   /// </summary>
   private void lb_text(string text, int sw)
   {
-   this.swmsg = sw;
-   this.lbmsg = text;
-   this.lb_msg.Invoke(new updatelabel(this.Updatelabel));
+   this.lb_msg.Invoke(new updatelabel(delegate
+   {
+    this.swmsg = sw;
+    this.lbmsg = text;
+    this.Updatelabel();
+   }));
   }
 
   private void Updatelabel()
@@ -345,6 +347,7 @@ namespace TELDAZO
      return;
     }
     this.LD_MPC = this._textStreamReader.ReadToEnd();
+    this._textStreamReader.Close();
     // The character count is an upper bound on the line count, plus 10 spare slots. The resource
     // must contain a line that is exactly "END"; the loop stops only there.
     this.str_out = new string[this.LD_MPC.Length + 10];
@@ -381,6 +384,7 @@ namespace TELDAZO
      return;
     }
     this.LD_MPC = this._textStreamReader.ReadToEnd();
+    this._textStreamReader.Close();
     this.str_out = new string[this.LD_MPC.Length + 10];
     StringReader stringReader2 = new StringReader(this.LD_MPC);
     num = 0;
@@ -636,6 +640,7 @@ namespace TELDAZO
    process.WaitForExit();
    int exitCode = process.ExitCode;
    StreamReader standardOutput = process.StandardOutput;
+   process.Close();
    // Only exit code 1 is reported as a failure; any other code is shown as success.
    if (exitCode == 1)
    {
