@@ -302,14 +302,15 @@ namespace TELDAZO
                 // str_addr is a shared field reset above.
                 strbuffer = numbers[str_addr++];
                 strframe = strbuffer;
-                if (strbuffer == "FIM")
+                if (strbuffer == "FIM" && strout == "")
                     break;
                 tlinhas++;
                 strlen = strframe.Length;
                 strtotal += strlen;
                 // Example: 40 characters buffered plus a 12-character line gives 52, so the 40 are
                 // sent as a 41-character frame.
-                if ((apllen + strlen) >= 52)
+                // At "FIM" the lines still packed go out as the last frame.
+                if ((apllen + strlen) >= 52 || strbuffer == "FIM")
                 {
                     strout += "Z";
                     ret_ok = false;
@@ -611,12 +612,13 @@ namespace TELDAZO
             {
                 strbuffer = numbers[str_addr++];
                 strframe = strbuffer;
-                if (strbuffer == "FIM")
+                if (strbuffer == "FIM" && strout == "")
                     break;
 
                 strlen = strframe.Length;
                 strtotal += strlen;
-                if ((apllen + strlen) >= 52)
+                // At "FIM" the lines still packed go out as the last frame.
+                if ((apllen + strlen) >= 52 || strbuffer == "FIM")
                 {
                     strout += "Z";
 
@@ -726,6 +728,8 @@ namespace TELDAZO
                 }
             }
             srd.Close();
+            // The last frame's acknowledgement is spent; the wait below is for the programming.
+            ret_ok = false;
             if (escape)
             {
                 lb_text("Prog = Abortado...", 3);
