@@ -160,7 +160,7 @@ namespace TELDAZO
             this.btn_tstpins.Name = "btn_tstpins";
             this.btn_tstpins.Size = new System.Drawing.Size(160, 28);
             this.btn_tstpins.Text = "TESTE PINOS";
-            this.btn_tstpins.Click += new System.EventHandler(this.button6_Click_1);
+            this.btn_tstpins.Click += new System.EventHandler(this.btn_tstpins_Click);
             this.button7.Location = new System.Drawing.Point(12, 380);
             this.button7.Name = "button7";
             this.button7.Size = new System.Drawing.Size(160, 28);

@@ -124,7 +124,7 @@ namespace TELDAZO
             mpc5_send_drive_novo();
             Thread.Sleep(4);
             // Byte order is reversed: 0x0040A000 becomes 0x00A04000, sent as "00A04000".
-            calc_addr = inverte_nibles(mpc_addr_write);
+            calc_addr = inverte_bytes(mpc_addr_write);
             strCommand = "W";
             strCommand += calc_addr.ToString("X8");
             // The fixed tail is sent verbatim after the eight address digits.
@@ -845,7 +845,7 @@ namespace TELDAZO
             UInt32 addr_out = 0;
             UInt32 shift;
             UInt32 shift1 = 0;
-            // Same byte reversal as inverte_nibles. 0x00123456 is written as "56341200".
+            // Same byte reversal as inverte_bytes. 0x00123456 is written as "56341200".
             shift = addr;
             shift <<= 24;
             shift1 = shift;
@@ -888,23 +888,23 @@ namespace TELDAZO
         /// Reverses the four bytes of the value, e.g. 0x12345678 becomes 0x78563412. Applying it
         /// twice returns the input.
         /// </summary>
-        uint inverte_nibles(uint mpc_addr_read1)
+        uint inverte_bytes(uint value)
         {
             uint shift;
             uint shift1;
             uint shift2;
-            shift = mpc_addr_read1;
+            shift = value;
             shift >>= 24;
             shift1 = shift;
-            shift = mpc_addr_read1;
+            shift = value;
             shift &= 0x00FF0000;
             shift >>= 8;
             shift2 = shift1 | shift;
-            shift = mpc_addr_read1;
+            shift = value;
             shift &= 0x0000FF00;
             shift <<= 8;
             shift1 = shift2 | shift;
-            shift = mpc_addr_read1;
+            shift = value;
             shift &= 0x000000FF;
             shift <<= 24;
             return shift1 | shift;
@@ -991,7 +991,7 @@ namespace TELDAZO
                     {
                         usb_read(usb_bfifo, pbbfifo, len);
                         pbbfifo += len;
-                        count_freme++;
+                        count_frame++;
                         ret_simple = true;
                     }
                     else if (head[0] == 'S')

@@ -24,13 +24,13 @@ namespace TELDAZO
         private byte[] OutBuffer = new byte[484];
         private byte[] rdBuffer = new byte[128];
         private byte[] usb_bfifo = new byte[BUFFER_BFIFO_LEN];
-        private bool theread_exit = false;
+        private bool thread_run = false;
         private string mpc_prog_dir = "";
         private byte[] mpc_buffer = new byte[BUFFER_BFIFO_LEN];
 
         /// <summary>
         /// Worker thread: connects USB, checks the licence, loads the helper if needed, then serves
-        /// the flags set by the UI until theread_exit is cleared.
+        /// the flags set by the UI until thread_run is cleared.
         /// </summary>
         private void ThreadTask_mpc()
         {
@@ -44,7 +44,7 @@ namespace TELDAZO
 
                 Thread.Sleep(2000);
                 usb_conecta();
-                theread_exit = true;
+                thread_run = true;
                 ret_ok = true;
                 hex_addr = 0;
                 show_dsp = false;
@@ -55,7 +55,7 @@ namespace TELDAZO
                     Thread.Sleep(2);
                 }
                 
-                while ((theread_exit) && (conectado == false))
+                while ((thread_run) && (conectado == false))
                     Thread.Sleep(1);
                 
                 lb_text("USB: Conectado", 7);
@@ -75,7 +75,7 @@ namespace TELDAZO
                         lb_text(" Exit  ??", 3);
                         conectado = false;
 
-                        while (theread_exit)
+                        while (thread_run)
                             Thread.Sleep(10);
 
                         return;
@@ -90,7 +90,7 @@ namespace TELDAZO
                         lb_text(" Licença não encontrada", 3);
                         // With no prepaid licence the thread stays in demo mode, where only the
                         // bus test still runs.
-                        while (theread_exit)
+                        while (thread_run)
                         {
                             if (teste_pin)
                             {
@@ -111,14 +111,14 @@ namespace TELDAZO
         }
         /// <summary>
         /// What the worker does once the licence is checked: loads the helper if needed, then serves
-        /// the flags set by the UI until theread_exit is cleared.
+        /// the flags set by the UI until thread_run is cleared.
         /// </summary>
         private void mpc_app()
         {
 
                 // A stop request during the licence check ends the thread before the helper is
                 // loaded.
-                if (theread_exit == false)
+                if (thread_run == false)
                     return;
 
                 Thread.Sleep(2000);
@@ -162,7 +162,7 @@ namespace TELDAZO
 
                 // Each pass checks the request flags in order and sleeps 2 ms, so only one request
                 // is served at a time.
-                while (theread_exit)
+                while (thread_run)
                 {
                     if (ler16k)
                     {
@@ -630,7 +630,7 @@ namespace TELDAZO
         private bool mpc_read_16k(uint addr)
         {
             int erro = 0;
-            int freme = 0;
+            int frame = 0;
 
             // Inicia e prepara recepção
             escape = false;
@@ -646,11 +646,11 @@ namespace TELDAZO
             show_dsp = false;
             ret_ok = true;
             escape = false;
-            count_freme = 0;
+            count_frame = 0;
 
             // Requests blocks until the receive side has counted 34 frames or the user cancels;
             // each request waits for ret_simple.
-            while ((count_freme != 34) && (escape == false))
+            while ((count_frame != 34) && (escape == false))
             {
                 OutBuffer[0] = Convert.ToByte('2');
                 OutBuffer[1] = Convert.ToByte(120);
@@ -669,9 +669,9 @@ namespace TELDAZO
                     if (++erro > 4)
                         Thread.Sleep(2);
                 }
-                if (++freme >= (68))
+                if (++frame >= (68))
                 {
-                    freme = 0;
+                    frame = 0;
                 }
             }
             
@@ -715,7 +715,7 @@ namespace TELDAZO
         private bool mpc_read_x256(uint addr,int x256)
         {
             int erro = 0;
-            int freme = 0;
+            int frame = 0;
 
             // Inicia e prepara recepção
             escape = false;
@@ -731,11 +731,11 @@ namespace TELDAZO
             show_dsp = false;
             ret_ok = true;
             escape = false;
-            count_freme = 0;
+            count_frame = 0;
 
             // Same scheme as mpc_read_16k but stops after x256 frames, so x256 = 1 gives one
             // 256-byte block.
-            while ((count_freme != x256) && (escape == false))
+            while ((count_frame != x256) && (escape == false))
             {
                 OutBuffer[0] = Convert.ToByte('2');
                 OutBuffer[1] = Convert.ToByte(64);
@@ -752,10 +752,10 @@ namespace TELDAZO
                     if (++erro > 4)
                         Thread.Sleep(2);
                 }
-                if (++freme >= (68))
+                if (++frame >= (68))
                 {
                     lb_text("", 52);
-                    freme = 0;
+                    frame = 0;
                 }
             }
             
@@ -792,9 +792,9 @@ namespace TELDAZO
             show_dsp = false;
             ret_ok = true;
             escape = false;
-            count_freme = 0;
+            count_frame = 0;
             // A 32K read waits for 512 + 34 = 546 frames.
-            while ((count_freme != (512 + 34)) && (escape == false))
+            while ((count_frame != (512 + 34)) && (escape == false))
             {
                 OutBuffer[0] = Convert.ToByte('2');
                 OutBuffer[1] = Convert.ToByte(15);

@@ -57,7 +57,7 @@ namespace TELDAZO
   private uint mpc_addr_write;
   private uint mpc_addr_buffer;
   private int pbbfifo;
-  private int count_freme;
+  private int count_frame;
   private int hex_addr;
   private int str_addr;
   private int addr_sdrv;
@@ -528,7 +528,7 @@ namespace TELDAZO
 
   private void Form1_FormClosed(object sender, FormClosedEventArgs e)
   {
-   this.theread_exit = false;
+   this.thread_run = false;
   }
 
   private void serialPort1_PinChanged(object sender, SerialPinChangedEventArgs e)
@@ -537,7 +537,7 @@ namespace TELDAZO
    this.pin_cdc = true;
   }
 
-  private void button6_Click_1(object sender, EventArgs e)
+  private void btn_tstpins_Click(object sender, EventArgs e)
   {
    this.teste_pin = true;
   }

@@ -77,8 +77,8 @@ namespace TELDAZO.Tests
             while (!cond())
             {
                 Assert.True(sw.Elapsed.TotalSeconds < seconds, Form == null ? "timed out" : string.Format(
-                    "timed out; lb_msg: {0}; pbbfifo {1}, count_freme {2}, ret_ok {3}, ret_simple {4}; rtb_main: {5}",
-                    Text("lb_msg"), Get<int>("pbbfifo"), Get<int>("count_freme"), Get<bool>("ret_ok"), Get<bool>("ret_simple"), Text("rtb_main")));
+                    "timed out; lb_msg: {0}; pbbfifo {1}, count_frame {2}, ret_ok {3}, ret_simple {4}; rtb_main: {5}",
+                    Text("lb_msg"), Get<int>("pbbfifo"), Get<int>("count_frame"), Get<bool>("ret_ok"), Get<bool>("ret_simple"), Text("rtb_main")));
                 Application.DoEvents();
                 Thread.Sleep(5);
             }
@@ -113,7 +113,7 @@ namespace TELDAZO.Tests
             if (Form != null)
             {
                 // Lets the workers see the flag and leave their loops before the window goes.
-                Set("theread_exit", false);
+                Set("thread_run", false);
                 Pump(100);
                 Form.Close();
                 Form.Dispose();

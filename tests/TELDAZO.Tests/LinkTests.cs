@@ -20,7 +20,7 @@ namespace TELDAZO.Tests
 
                 h.Programmer.Lines[2] = 0;
                 h.Set("read_while", true);
-                h.Call("button6_Click_1", null, System.EventArgs.Empty);
+                h.Call("btn_tstpins_Click", null, System.EventArgs.Empty);
                 h.Until(() => h.Text("rtb_main").Contains(" Linha 08 = ok"), 10);
                 Assert.Contains(" Linha 03 = falha", h.Text("rtb_main"));
                 Assert.True(h.Get<bool>("read_while"));
