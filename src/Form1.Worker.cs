@@ -428,26 +428,26 @@ namespace TELDAZO
                         }
 
                         // Salva arquivo.
-                        FileStream lk;
+                        FileStream arquivo;
                         // The received byte count must equal max_read plus one; any other count
                         // still saves the data, but under a name starting with "Erro_length_".
                         if (pbbfifo != (max_read + 0x01))
                         {
-                            lk = File.Create("./Lidos/Erro_length_" + Path.GetFileName(opd_openw95.FileName));
+                            arquivo = File.Create("./Lidos/Erro_length_" + Path.GetFileName(opd_openw95.FileName));
                             lb_text(" Erro: tamanho do arquivo, file length", 3);
                             lb_text(" Solução: Internet Off, Cabo USB 2.0, Ruidos", 3);
                             lb_text("", 3);
                         }
                         else
                         {
-                            lk = File.Create(opd_openw95.FileName);
+                            arquivo = File.Create(opd_openw95.FileName);
                         }
                         byte[] jk = new byte[pbbfifo];
                         jk = usb_bfifo;
                         // Writes exactly pbbfifo bytes from the receive buffer, whatever the file
                         // name chosen above.
-                        lk.Write(jk, 0, pbbfifo);
-                        lk.Close();
+                        arquivo.Write(jk, 0, pbbfifo);
+                        arquivo.Close();
 
                         // display
                         lb_text(" Guardado em: " + opd_openw95.FileName, 3);
@@ -496,8 +496,8 @@ namespace TELDAZO
         /// </summary>
         public void dados_ecu()
         {
-            string ab = "";
-            string i = " - ";
+            string linha = "";
+            string texto = " - ";
             int count = 0;
             escape = false;
             lb_text("", 50);
@@ -521,25 +521,25 @@ namespace TELDAZO
             lb_text("", 2);
             for (int i1 = 0; i1 < 256; i1++)
             {
-                ab = hex_addr.ToString("X4") + ": ";
+                linha = hex_addr.ToString("X4") + ": ";
                 for (int j1 = 0; j1 < 16; j1++)
                 {
-                    ab += usb_bfifo[count].ToString("X2");
+                    linha += usb_bfifo[count].ToString("X2");
                     // Bytes up to 32 and from 112 up print as a dot in the text column.
                     if (usb_bfifo[count] <= 32 || usb_bfifo[count] >= 112)
                     {
-                        i += ".";
+                        texto += ".";
                     }
                     else
                     {
-                        i += Encoding.Default.GetString(new byte[]{usb_bfifo[count]});
+                        texto += Encoding.Default.GetString(new byte[]{usb_bfifo[count]});
                     }
                     count++;
                 }
-                ab += i;
-                lb_text(ab, 3);
-                ab = "";
-                i = "";
+                linha += texto;
+                lb_text(linha, 3);
+                linha = "";
+                texto = "";
                 hex_addr += 16;
                 Thread.Sleep(1);
             }
@@ -881,20 +881,20 @@ namespace TELDAZO
             bool fim = false;
             int erro = 8; // falhas
             int erroat = 0;
-            uint bf25 = 0;
-            uint bp25 = 0;
-            int er05 = 0;
+            uint fim_buffer = 0;
+            uint pos_buffer = 0;
+            int tentativas = 0;
             uint tmpaddr = 0;
-            int wise = 0;
+            int falhas = 0;
 
             reprog = 0;
             // Flash writes are addressed from 0x30000000 plus base_memory, while mpc_addr_buffer
             // counts from zero into the file buffer.
             mpc_addr_write = 0x30000000;
             mpc_addr_buffer = base_memory;
-            bf25 = mpc_addr_buffer;
-            // bf25 marks the end of the area to program: base_memory plus max_prog.
-            bf25 += max_prog; // Fim do buffer
+            fim_buffer = mpc_addr_buffer;
+            // fim_buffer marks the end of the area to program: base_memory plus max_prog.
+            fim_buffer += max_prog; // Fim do buffer
             mpc_addr_read = mpc_addr_buffer;
             mpc_addr_write += mpc_addr_buffer;
             mpc_addr_buffer = 0;//
@@ -925,11 +925,11 @@ namespace TELDAZO
             lb_text(mpc_prog_dir, 6);
 
             // The file is read into mpc_buffer from offset zero, as far as BUFFER_BFIFO_LEN.
-            FileStream oi = new FileStream(mpc_prog_dir, FileMode.Open, FileAccess.Read);
-            int j = (int)oi.Length;
+            FileStream arquivo = new FileStream(mpc_prog_dir, FileMode.Open, FileAccess.Read);
+            int j = (int)arquivo.Length;
             Array.Clear(mpc_buffer, 0, BUFFER_BFIFO_LEN);
-            oi.Read(mpc_buffer, erroat, Math.Min(j, BUFFER_BFIFO_LEN));
-            oi.Close();
+            arquivo.Read(mpc_buffer, erroat, Math.Min(j, BUFFER_BFIFO_LEN));
+            arquivo.Close();
 
             if (j == 0)
             {
@@ -985,7 +985,7 @@ namespace TELDAZO
                         // 0x1FE0.
                         tmpaddr -= 32;
 
-                        wise = 0;
+                        falhas = 0;
                         Thread.Sleep(20);
                         if (mpc_read_x256(tmpaddr,1))
                         {
@@ -994,11 +994,11 @@ namespace TELDAZO
                             {
                                 if (usb_bfifo[i] != mpc_buffer[tmpaddr++ - base_memory])
                                 {
-                                    wise++; // falha comparação
+                                    falhas++; // falha comparação
                                 }
                             }
                             // Tá Tendo Falhas
-                            if (wise != 0)
+                            if (falhas != 0)
                             {
                                 erro = 1;
                                 // Ultimo bloco read
@@ -1020,7 +1020,7 @@ namespace TELDAZO
                                 tmpaddr = mpc_addr_buffer - 32;
                                 lb_text(tmpaddr.ToString("X8"), 3);
 
-                                if (++er05 == 2)
+                                if (++tentativas == 2)
                                 {
                                     lb_text("corrige = falha", 3);
                                     fim = true;
@@ -1028,10 +1028,10 @@ namespace TELDAZO
                                 }
                                 mpc_addr_write -= 0x2000;
                                 mpc_addr_buffer -= 0x2000;
-                                bp25 = mpc_addr_buffer;
+                                pos_buffer = mpc_addr_buffer;
                                 st = "Buf: ";
                                 for (int i = 0; i < 32; i++)
-                                    st += mpc_buffer[bp25++].ToString("X2");
+                                    st += mpc_buffer[pos_buffer++].ToString("X2");
                                 lb_text(st, 3);
 
                                 st = "Lid";
@@ -1060,7 +1060,7 @@ namespace TELDAZO
 
                             }
                             else
-                                er05 = 0;
+                                tentativas = 0;
                         }
                     }
                     else
@@ -1069,8 +1069,8 @@ namespace TELDAZO
                         lb_text("Erro: mpc_Prog", 3);
                     }
 
-                    // Programming ends once the buffer position plus base_memory passes bf25.
-                    if ((mpc_addr_buffer + base_memory) > bf25)
+                    // Programming ends once the buffer position plus base_memory passes fim_buffer.
+                    if ((mpc_addr_buffer + base_memory) > fim_buffer)
                     {
                         erro = 0;
                         fim = true;
@@ -1105,8 +1105,8 @@ namespace TELDAZO
             bool fim = false;
             int erro = 8; // falhas
             uint tmpaddr = 0;
-            int wise = 0;
-            int rpk2 = 0;
+            int falhas = 0;
+            int bloco = 0;
 
             reprog = 0;
             lb_text(reprog.ToString(), 10);
@@ -1139,11 +1139,11 @@ namespace TELDAZO
             }
             lb_text(mpc_prog_dir, 6);
 
-            FileStream oi = new FileStream(mpc_prog_dir, FileMode.Open, FileAccess.Read);
-            int j = (int)oi.Length;
+            FileStream arquivo = new FileStream(mpc_prog_dir, FileMode.Open, FileAccess.Read);
+            int j = (int)arquivo.Length;
             Array.Clear(mpc_buffer, 0, BUFFER_BFIFO_LEN);
-            oi.Read(mpc_buffer, (int)tmpaddr, Math.Min(j, BUFFER_BFIFO_LEN));
-            oi.Close();
+            arquivo.Read(mpc_buffer, (int)tmpaddr, Math.Min(j, BUFFER_BFIFO_LEN));
+            arquivo.Close();
 
             if (j == 0)
             {
@@ -1187,23 +1187,23 @@ namespace TELDAZO
                     mpc_addr_write += 0x2000; // next
                     tmpaddr = mpc_addr_buffer - 32;
 
-                    wise = 0;
+                    falhas = 0;
                     Thread.Sleep(20);
                     // This routine verifies only every eighth block.
-                    if (((++rpk2) % 8) == 0)
+                    if (((++bloco) % 8) == 0)
                     {
-                        rpk2 = 0;
+                        bloco = 0;
                         if (mpc_read_x256(tmpaddr, 1))
                         {
                             // COMPARA GRAVAÇÂO
                             for (int i = 0; i < 32; i++)
                             {
                                 if (usb_bfifo[i] != mpc_buffer[tmpaddr++])
-                                    wise++; // falha comparação
+                                    falhas++; // falha comparação
                             }
 
                             // Tá Tendo Falhas
-                            if (wise != 0)
+                            if (falhas != 0)
                             {
                                 erro = 1;
                                 // Ultimo bloco read

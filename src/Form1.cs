@@ -319,8 +319,8 @@ namespace TELDAZO
   /// </summary>
   private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
   {
-   string text = "";
-   int num = 0;
+   string line = "";
+   int lines = 0;
    this.mpc_size = 0;
    switch (this.comboBox1.SelectedIndex)
    {
@@ -352,19 +352,19 @@ namespace TELDAZO
     // must contain a line that is exactly "END"; the loop stops only there.
     this.str_out = new string[this.LD_MPC.Length + 10];
     StringReader stringReader = new StringReader(this.LD_MPC);
-    num = 0;
-    while (text != "END")
+    lines = 0;
+    while (line != "END")
     {
-     text = stringReader.ReadLine();
-     this.str_out[num++] = text;
+     line = stringReader.ReadLine();
+     this.str_out[lines++] = line;
     }
     stringReader.Close();
     // 2097151 is 0x1FFFFF, read from base 0.
     this.max_read = 2097151;
     this.max_prog = 2097151u;
     this.base_memory = 0u;
-    // num counts every line up to and including "END".
-    this.pBar1.Maximum = num - 10;
+    // lines counts every line up to and including "END".
+    this.pBar1.Maximum = lines - 10;
     this.pBar1.Value = 0;
     this.bar_max = (int)this.max_prog;
     this.bar_rw = 0;
@@ -387,11 +387,11 @@ namespace TELDAZO
     this._textStreamReader.Close();
     this.str_out = new string[this.LD_MPC.Length + 10];
     StringReader stringReader2 = new StringReader(this.LD_MPC);
-    num = 0;
-    while (text != "END")
+    lines = 0;
+    while (line != "END")
     {
-     text = stringReader2.ReadLine();
-     this.str_out[num++] = text;
+     line = stringReader2.ReadLine();
+     this.str_out[lines++] = line;
     }
     stringReader2.Close();
     this.max_read = 262143;
@@ -400,7 +400,7 @@ namespace TELDAZO
     // range used by indices 1 and 2.
     this.base_memory = 1835008u;
     this.pBar1.Value = 0;
-    this.pBar1.Maximum = num - 10;
+    this.pBar1.Maximum = lines - 10;
     this.bar_max = (int)this.max_prog;
     this.bar_rw = 0;
     break;
@@ -441,74 +441,73 @@ namespace TELDAZO
 
   private void button7_Click(object sender, EventArgs e)
   {
-   int num = 0;
-   int num2 = 0;
-   string text = "";
-   string[] array = File.ReadAllLines("LD5565.txt", Encoding.UTF8);
-   for (int i = 0; i < array.Length; i++)
+   int joined_len = 0;
+   int line_len = 0;
+   string joined = "";
+   string[] lines = File.ReadAllLines("LD5565.txt", Encoding.UTF8);
+   for (int i = 0; i < lines.Length; i++)
    {
     // The marker lines FIM, START_LD, BAR and END first flush any pending joined text, so each
     // marker always prints on a line of its own.
-    switch (array[i])
+    switch (lines[i])
     {
     case "FIM":
-     if (num != 0)
+     if (joined_len != 0)
      {
-      this.lb_text(text, 3);
-      num = 0;
-      text = "";
+      this.lb_text(joined, 3);
+      joined_len = 0;
+      joined = "";
      }
-     this.lb_text(array[i], 3);
+     this.lb_text(lines[i], 3);
      continue;
     case "START_LD":
-     if (num != 0)
+     if (joined_len != 0)
      {
-      this.lb_text(text, 3);
-      num = 0;
-      text = "";
+      this.lb_text(joined, 3);
+      joined_len = 0;
+      joined = "";
      }
-     this.lb_text(array[i], 3);
+     this.lb_text(lines[i], 3);
      continue;
     case "BAR":
-     if (num != 0)
+     if (joined_len != 0)
      {
-      this.lb_text(text, 3);
-      num = 0;
-      text = "";
+      this.lb_text(joined, 3);
+      joined_len = 0;
+      joined = "";
      }
-     this.lb_text(array[i], 3);
+     this.lb_text(lines[i], 3);
      continue;
     case "END":
-     if (num != 0)
+     if (joined_len != 0)
      {
-      this.lb_text(text, 3);
-      num = 0;
-      text = "";
+      this.lb_text(joined, 3);
+      joined_len = 0;
+      joined = "";
      }
-     this.lb_text(array[i], 3);
+     this.lb_text(lines[i], 3);
      continue;
     }
-    // num holds the length of the text being joined.
-    num2 = array[i].Length;
-    if (num + num2 >= 140)
+    line_len = lines[i].Length;
+    if (joined_len + line_len >= 140)
     {
-     if (num + num2 > 200)
+     if (joined_len + line_len > 200)
      {
-      this.lb_text(text, 3);
-      text = array[i];
-      num = num2;
+      this.lb_text(joined, 3);
+      joined = lines[i];
+      joined_len = line_len;
      }
      else
      {
-      this.lb_text(text + array[i], 3);
-      text = "";
-      num = 0;
+      this.lb_text(joined + lines[i], 3);
+      joined = "";
+      joined_len = 0;
      }
     }
     else
     {
-     text += array[i];
-     num += num2;
+     joined += lines[i];
+     joined_len += line_len;
     }
    }
   }
@@ -552,7 +551,7 @@ namespace TELDAZO
 
   private void comboBox2_SelectedIndexChanged(object sender, EventArgs e)
   {
-   string[] array = new string[1];
+   string[] cfg = new string[1];
    switch (this.comboBox2.SelectedIndex)
    {
    case 0:
@@ -563,9 +562,9 @@ namespace TELDAZO
     }
     this.str_lan = File.ReadAllLines("./Lan/001.txt", Encoding.UTF8);
     this.lb_text(this.str_lan[1], 62);
-    array[0] = "001";
+    cfg[0] = "001";
     // Persisting the code makes Form1_Load pick the same language at the next start.
-    File.WriteAllLines("./Lan/lan_cfg.txt", array);
+    File.WriteAllLines("./Lan/lan_cfg.txt", cfg);
     this.update_lan();
     return;
    case 1:
@@ -576,8 +575,8 @@ namespace TELDAZO
     }
     this.str_lan = File.ReadAllLines("./Lan/002.txt", Encoding.UTF8);
     this.lb_text(this.str_lan[1], 62);
-    array[0] = "002";
-    File.WriteAllLines("./Lan/lan_cfg.txt", array);
+    cfg[0] = "002";
+    File.WriteAllLines("./Lan/lan_cfg.txt", cfg);
     this.update_lan();
     return;
    case 2:
@@ -588,8 +587,8 @@ namespace TELDAZO
     }
     this.str_lan = File.ReadAllLines("./Lan/003.txt", Encoding.UTF8);
     this.lb_text(this.str_lan[1], 62);
-    array[0] = "003";
-    File.WriteAllLines("./Lan/lan_cfg.txt", array);
+    cfg[0] = "003";
+    File.WriteAllLines("./Lan/lan_cfg.txt", cfg);
     this.update_lan();
     return;
    default:
