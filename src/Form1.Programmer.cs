@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.IO;
 using System.Text;
@@ -25,7 +24,6 @@ namespace TELDAZO
             int count;
             int g;
             uint calc_addr;
-            uint mpc_addr = mpc_addr_buffer;
             int i;
             rcode = 0x00;
             // Restarting at 0 makes the first mpc5_send_drive_novo call send the first section of
@@ -207,7 +205,6 @@ namespace TELDAZO
         /// </summary>
         private bool mpc_out_hex()
         {
-            int count;
             ret_ok = false;
             escape = false;
             if (!_Write_PicWinUSB(iHandle, OutBuffer, OutBuffer.Length))
@@ -215,11 +212,9 @@ namespace TELDAZO
                 lb_text("USB MPC out.... = Erro", 3);
                 return false;
             }
-            count = 0;
             while (!ret_ok && !escape)
             {
                 Thread.Sleep(1);
-                count++;
             }
             if (escape)
             {
@@ -233,7 +228,6 @@ namespace TELDAZO
         /// </summary>
         private bool mpc_out()
         {
-            int count;
             ret_ok = false;
             escape = false;
             if (!_Write_PicWinUSB(iHandle, OutBuffer, 128))
@@ -241,11 +235,9 @@ namespace TELDAZO
                 lb_text("USB MPC out.... = Erro", 3);
                 return false;
             }
-            count = 0;
             while (!ret_ok && !escape)
             {
                 Thread.Sleep(1);
-                count++;
             }
             if (escape)
             {
@@ -259,7 +251,6 @@ namespace TELDAZO
         /// </summary>
         private bool mpc_outs()
         {
-            int count;
             ret_simple = false;
             escape = false;
             if (!_Write_PicWinUSB(iHandle, OutBuffer, 128))
@@ -267,11 +258,9 @@ namespace TELDAZO
                 lb_text("USB MPC out.... = Erro", 3);
                 return false;
             }
-            count = 0;
             while (!ret_simple && !escape)
             {
                 Thread.Sleep(1);
-                count++;
             }
             if (escape)
             {
@@ -291,22 +280,17 @@ namespace TELDAZO
             string strout = "";
             int strlen;
             int apllen = 0;
-            int strtotal = 0;
             int count;
-            int tlinhas = 0;
             str_addr = 0;
-            List<string> numbers = new List<string>(fdrive);
             while (strbuffer != "FIM" && !escape)
             {
                 // The list must contain "FIM"; without it the indexer throws past the end.
                 // str_addr is a shared field reset above.
-                strbuffer = numbers[str_addr++];
+                strbuffer = fdrive[str_addr++];
                 strframe = strbuffer;
                 if (strbuffer == "FIM" && strout == "")
                     break;
-                tlinhas++;
                 strlen = strframe.Length;
-                strtotal += strlen;
                 // Example: 40 characters buffered plus a 12-character line gives 52, so the 40 are
                 // sent as a 41-character frame.
                 // At "FIM" the lines still packed go out as the last frame.
@@ -351,9 +335,7 @@ namespace TELDAZO
             string strout = "";
             int strlen;
             int apllen = 0;
-            int strtotal = 0;
             int count;
-            int tlinhas = 0;
             // Also changes the dialog's default file name.
             openFileDialog1.FileName = fdrive;
             StreamReader srd = new StreamReader(fdrive);
@@ -382,9 +364,7 @@ namespace TELDAZO
                     lb_text(strout, 3);
                     break;
                 }
-                tlinhas++;
                 strlen = strframe.Length;
-                strtotal += strlen;
                 if ((apllen + strlen) >= 52)
                 {
                     strout += "Z";
@@ -424,14 +404,12 @@ namespace TELDAZO
         {
             string strbuffer = " ";
             int count;
-            int tlinhas = 0;
             while (strbuffer != "FIM" && !escape)
             {
                 // Each section must end with "FIM", otherwise indexing runs off str_out.
                 strbuffer = str_out[addr_sdrv++];
                 if (strbuffer == "FIM")
                     break;
-                tlinhas++;
                 // "TM" is a 100 ms pause and "TTM" a 5 s pause. Neither is sent to the device.
                 if (strbuffer == "TM")
                     Thread.Sleep(100);
@@ -520,7 +498,6 @@ namespace TELDAZO
             string strbuffer = " ";
 
             int count = 0;
-            int tlinhas = 0;
             lb_text("", 50);
             str_addr = 0;
             bar = 5;
@@ -540,14 +517,12 @@ namespace TELDAZO
             }
             Thread.Sleep(1);
             strbuffer = "";
-            tlinhas = 0;
             while (strbuffer != "FIM" && !escape)
             {
                 strbuffer = str_out[str_addr++];
                 if (strbuffer == "FIM")
                     break;
 
-                tlinhas++;
                 // "TM" pauses 100 ms. "BAR" lines are skipped without sending and without
                 // advancing bar.
                 if (strbuffer == "TM")
@@ -600,23 +575,20 @@ namespace TELDAZO
             string strframe = "0";
             string strout = "";
             int strlen;
-            int strtotal = 0;
             int apllen = 0;
             int count;
             vbar = 0;
 
             str_addr = 0;
-            List<string> numbers = new List<string>(loader_mpc);
             lb_text("Carregando driver...", 1);
             while (strbuffer != "FIM" && !escape)
             {
-                strbuffer = numbers[str_addr++];
+                strbuffer = loader_mpc[str_addr++];
                 strframe = strbuffer;
                 if (strbuffer == "FIM" && strout == "")
                     break;
 
                 strlen = strframe.Length;
-                strtotal += strlen;
                 // At "FIM" the lines still packed go out as the last frame.
                 if ((apllen + strlen) >= 52 || strbuffer == "FIM")
                 {
@@ -666,7 +638,6 @@ namespace TELDAZO
             string strframe = "0";
             string strout = "";
             int strlen;
-            int strtotal = 0;
             int apllen = 0;
             int count = 0;
             // A relative name, resolved against the current working directory.
@@ -697,7 +668,6 @@ namespace TELDAZO
                     break;
                 }
                 strlen = strframe.Length;
-                strtotal += strlen;
                 if ((apllen + strlen) >= 52)
                 {
                     strout += "Z";
@@ -761,7 +731,6 @@ namespace TELDAZO
             string sframe = "0";
             string strout = "";
             int strlen;
-            int strtotal = 0;
             int apllen = 0;
             pfra = 0;
             if (!_Write_str_WinUSB(iHandle, "LMZ", '0', 1))
@@ -779,7 +748,6 @@ namespace TELDAZO
                 else
                 {
                     strlen = sframe.Length;
-                    strtotal += strlen;
                     // The limit here is 60 characters, not the 52 used elsewhere.
                     if ((apllen + strlen) >= 60)
                     {
@@ -842,7 +810,6 @@ namespace TELDAZO
         private bool mpc_set_addr_read(uint addr)
         {
             string strbuffer = "R7CA0MW13MW";
-            UInt32 addr_out = 0;
             UInt32 shift;
             UInt32 shift1 = 0;
             // Same byte reversal as inverte_bytes. 0x00123456 is written as "56341200".
@@ -875,7 +842,6 @@ namespace TELDAZO
             while (!ret_ok && !escape)
             {
                 Thread.Sleep(2);
-                addr_out++;
             }
             if (escape)
             {

@@ -417,13 +417,13 @@ namespace TELDAZO
                         switch (select_index)
                         {
                             case 1:
-                                opd_openw95.FileName = "./Lidos/10GF_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod".ToString();
+                                opd_openw95.FileName = "./Lidos/10GF_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod";
                                 break;
                             case 2:
-                                opd_openw95.FileName = "./Lidos/10GM_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod".ToString();
+                                opd_openw95.FileName = "./Lidos/10GM_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod";
                                 break;
                             case 3:
-                                opd_openw95.FileName = "./Lidos/10GF_TUN_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod".ToString();
+                                opd_openw95.FileName = "./Lidos/10GF_TUN_" + System.DateTime.Now.ToString("ddMMhhmmss") + ".cod";
                                 break;
                         }
 
@@ -442,11 +442,9 @@ namespace TELDAZO
                         {
                             arquivo = File.Create(opd_openw95.FileName);
                         }
-                        byte[] jk = new byte[pbbfifo];
-                        jk = usb_bfifo;
                         // Writes exactly pbbfifo bytes from the receive buffer, whatever the file
                         // name chosen above.
-                        arquivo.Write(jk, 0, pbbfifo);
+                        arquivo.Write(usb_bfifo, 0, pbbfifo);
                         arquivo.Close();
 
                         // display
@@ -880,7 +878,6 @@ namespace TELDAZO
             string st = "";
             bool fim = false;
             int erro = 8; // falhas
-            int erroat = 0;
             uint fim_buffer = 0;
             uint pos_buffer = 0;
             int tentativas = 0;
@@ -928,7 +925,7 @@ namespace TELDAZO
             FileStream arquivo = new FileStream(mpc_prog_dir, FileMode.Open, FileAccess.Read);
             int j = (int)arquivo.Length;
             Array.Clear(mpc_buffer, 0, BUFFER_BFIFO_LEN);
-            arquivo.Read(mpc_buffer, erroat, Math.Min(j, BUFFER_BFIFO_LEN));
+            arquivo.Read(mpc_buffer, 0, Math.Min(j, BUFFER_BFIFO_LEN));
             arquivo.Close();
 
             if (j == 0)
@@ -961,7 +958,6 @@ namespace TELDAZO
                 lb_text("OP: Canselada!!!", 3);
                 return;
             }
-            bar = j + 64;
             bar = 0;
             bar_rw = 0;
             lb_text("", 54);

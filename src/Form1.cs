@@ -638,7 +638,6 @@ namespace TELDAZO
    process.StandardOutput.ReadToEnd();
    process.WaitForExit();
    int exitCode = process.ExitCode;
-   StreamReader standardOutput = process.StandardOutput;
    process.Close();
    // Only exit code 1 is reported as a failure; any other code is shown as success.
    if (exitCode == 1)
