@@ -168,10 +168,10 @@ namespace TELDAZO
     case 7:
      this.lb_usb.Text = this.lbmsg;
      return;
-    case 42:
+    case RTBHT_CLEAR:
      this.rtb_historico.Text = this.lbmsg;
      return;
-    case 43:
+    case RTBH_ADDLIN:
      this.rtb_historico.AppendText(this.lbmsg + "\n");
      return;
     case 45:
@@ -266,7 +266,7 @@ namespace TELDAZO
   {
    if (e.KeyChar == '\u001b')
    {
-    this.lb_text("Canselado", 42);
+    this.lb_text("Canselado", RTBHT_CLEAR);
     this.escape = true;
    }
   }
@@ -522,7 +522,7 @@ namespace TELDAZO
   {
    // SerialPort raises this event on a worker thread, which is why it goes through lb_text and
    // Invoke.
-   this.lb_text("ERRO SERIAL ", 43);
+   this.lb_text("ERRO SERIAL ", RTBH_ADDLIN);
   }
 
   private void Form1_FormClosed(object sender, FormClosedEventArgs e)
